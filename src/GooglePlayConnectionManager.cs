@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class GooglePlayConnectionManager
+{
+	private static void ActionConnectionResultReceived(GooglePlayConnectionResult result)
+	{
+		if (result.IsSuccess)
+		{
+			AndroidMessage.Create(string.Empty, "Connected");
+		}
+		else
+		{
+			AndroidMessage.Create(string.Empty, "Connection failed with code: " + result.code.ToString());
+		}
+	}
+
+	public static void Prepare()
+	{
+	}
+}
