@@ -749,3 +749,31 @@ public class SaveData
 		ItemData = new List<ItemData>();
 	}
 }
+
+[System.Serializable]
+public class PetData
+{
+	public int ID;
+	public int Pcs;
+
+	public PetData()
+	{
+		ID = 0;
+		Pcs = 1;
+	}
+
+	public void Add()
+	{
+		Pcs++;
+	}
+
+	public bool Remove()
+	{
+		if(Pcs>1)
+		{
+			Pcs--;
+			return true;
+		}
+		return false;
+	}
+}

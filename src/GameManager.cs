@@ -123,6 +123,7 @@ public class GameManager : MonoBehaviour
 		if(Life < 3)
 		{
 			Life++;
+			GameUI.UpdateHeart(Life);
 			return true;
 		}
 

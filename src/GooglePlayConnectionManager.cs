@@ -16,5 +16,7 @@ public class GooglePlayConnectionManager
 
 	public static void Prepare()
 	{
+		GooglePlayConnection.ActionConnectionResultReceived += ActionConnectionResultReceived;
+		SA.Common.Pattern.Singleton<GooglePlayConnection>.Instance.Connect();
 	}
 }

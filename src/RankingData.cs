@@ -1,0 +1,6 @@
+public class RankingData
+{
+	public string Name;
+	public int Score;
+	public bool Player;
+}
