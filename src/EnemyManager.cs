@@ -751,29 +751,6 @@ public class SaveData
 }
 
 [System.Serializable]
-public class PetData
+public class PetData : ItemData
 {
-	public int ID;
-	public int Pcs;
-
-	public PetData()
-	{
-		ID = 0;
-		Pcs = 1;
-	}
-
-	public void Add()
-	{
-		Pcs++;
-	}
-
-	public bool Remove()
-	{
-		if(Pcs>1)
-		{
-			Pcs--;
-			return true;
-		}
-		return false;
-	}
 }
