@@ -68,13 +68,13 @@ public static class Scene
 		GameObject manager = new GameObject("EnemyManager");
 		Transform t = manager.transform;
 		for(int i = 0; i < 4; i++)
-			Child(Child(t, "Lane" + i, X(i), 10), "End", X(i), -10);
+			Child(Child(t, "Lane" + i, X(i, 10), 10), "End", X(i, -10), -10);
 		Child(t, "Idle", 0, 0);
 		Transform alley = Child(t, "Bowling", 0, 40);
 		for(int i = 0; i < 4; i++)
 		{
-			Child(alley, "Spawn" + i, X(i), 35);
-			Child(Child(t, "Leg" + i, X(i), 40), "Spawn", X(i), 40);
+			Child(alley, "Spawn" + i, X(i, 10), 35);
+			Child(Child(t, "Leg" + i, X(i, 10), 40), "Spawn", X(i, 10), 40);
 		}
 		manager.AddComponent<AudioSource>().clip = bank.BGS_TickTock15;
 		EnemyManager enemies = manager.AddComponent<EnemyManager>();
@@ -100,7 +100,7 @@ public static class Scene
 		for(int i = 0; i < 4; i++)
 		{
 			Barrier barrier = Body(new GameObject("Barrier"), "Barrier", 2).AddComponent<Barrier>();
-			barrier.transform.position = new Vector3(X(i), -4);
+			barrier.transform.position = new Vector3(X(i, -4), -4);
 			barrier.Health = barrier.IntialHealth = 300;
 			barrier.States = Sprites("Barrier", 3);
 		}
@@ -133,9 +133,10 @@ public static class Scene
 		key.AddComponent<MelodicKey>();
 	}
 
-	static float X(int lane)
+	// The lanes draw closer towards their starts, far off at the top
+	static float X(int lane, float y)
 	{
-		return -6 + 4 * lane;
+		return (-6 + 4 * lane) * (30 - y) / 40;
 	}
 
 	static Sprite[] Sprites(string name, int count)
