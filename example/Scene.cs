@@ -127,6 +127,7 @@ public static class Scene
 				n.AddComponent<LocalizeFont>();
 			f.SetValue(UI, f.FieldType == typeof(GameObject) ? n : Get(n, f.FieldType));
 		}
+		UI.BombCount.GetComponent<AudioSource>().clip = bank.UIBuzzer;
 
 		GameObject key = new GameObject("MelodicKey");
 		key.AddComponent<AudioSource>().clip = new AudioClip { name = "Key" };
@@ -249,10 +250,39 @@ public static class Scene
 		throw new ArgumentException("no " + method + " on " + path);
 	}
 
+	// The label, then what is set and differs from a widget's default: font, sprite, colour, panel alpha, the tweens played,
+	// "locked" (BoxCollider off), the sounds playing and, outside GameUI, the position
 	public static string Show(string path)
 	{
 		GameObject go = Find(path);
-		return path + ": " + go.GetComponent<UILabel>()?.text + (go.activeInHierarchy ? "" : " (hidden)");
+		Font font = go.GetComponent<UILabel>()?.trueTypeFont;
+		Sprite sprite = go.GetComponent<UI2DSprite>()?.sprite2D ?? go.GetComponent<SpriteRenderer>()?.sprite;
+		Color? c = go.GetComponent<UI2DSprite>()?.color ?? go.GetComponent<SpriteRenderer>()?.color;
+		float alpha = go.GetComponent<UIPanel>()?.alpha ?? 1;
+		List<string> seen = new List<string>();
+		if(font != null)
+			seen.Add("font " + font.name);
+		if(sprite != null)
+			seen.Add("sprite " + sprite.name);
+		if(c != null && !c.Value.Equals(Color.white))
+			seen.Add($"colour ({c.Value.r:0.##}, {c.Value.g:0.##}, {c.Value.b:0.##}, {c.Value.a:0.##})");
+		if(alpha != 1)
+			seen.Add("alpha " + alpha.ToString("0.##"));
+		if(go.GetComponent<BoxCollider>()?.enabled == false)
+			seen.Add("locked");
+		foreach(Type t in new[] { typeof(TweenPosition), typeof(TweenScale), typeof(TweenRotation), typeof(TweenAlpha), typeof(TweenColor) })
+		{
+			if(Get(go, t) is UITweener tween && tween.State != "")
+				seen.Add(t.Name + " " + tween.State);
+		}
+		foreach(AudioSource a in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.gameObject == go && s.isPlaying))
+			seen.Add("sound " + a.clip?.name + " pitch " + a.pitch.ToString("0.###"));
+		Transform up = go.transform;
+		while(up != null && up != UI.transform)
+			up = up.parent;
+		if(up == null)
+			seen.Add("position " + go.transform.position);
+		return path + ": " + go.GetComponent<UILabel>()?.text + (go.activeInHierarchy ? "" : " (hidden)") + (seen.Count > 0 ? " [" + string.Join(", ", seen) + "]" : "");
 	}
 
 	public static string Status()
