@@ -53,7 +53,7 @@ public class Bullet : MonoBehaviour {
 		if(BounceMode > 0 && Piercing){
 			return;
 		}
-		for(int t = 0; t < transform.childCount; t++){
+		for(int t = transform.childCount - 1; t >= 0; t--){
 			if(transform.GetChild(t).GetComponent<ParticleSystem>() != null){
 				transform.GetChild(t).GetComponent<ParticleSystem>().Stop();
 			}

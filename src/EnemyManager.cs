@@ -430,8 +430,11 @@ public class EnemyManager : MonoBehaviour {
 				{
 					if(PlayTime > 0)
 					{
-						BGS.clip = ResourceBank.Instance.BGS_TickTock15;
-						BGS.Play();
+						if(BGS.clip != ResourceBank.Instance.BGS_TickTock15)
+						{
+							BGS.clip = ResourceBank.Instance.BGS_TickTock15;
+							BGS.Play();
+						}
 					}
 					else
 					{

@@ -40,14 +40,14 @@ public class GameManager : MonoBehaviour
 	//
 	private GameManager()
 	{
+		RankingList = new List<RankingData>();
+		Inventory   = new List<ItemData>();
+		Pets        = new List<PetData>();
+
 		Initialize_First();
 		GameMode = GameMode.MainMenu;
 		Gold  = PlayerPrefs.GetInt("P_Gold", 0);
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
-
-		RankingList = new List<RankingData>();
-		Inventory   = new List<ItemData>();
-		Pets        = new List<PetData>();
 
 		ShopManager.Prepare();
 
@@ -641,7 +641,7 @@ public class GameManager : MonoBehaviour
 				}
 			}
 		}
-		else
+		if(Life <= 0)
 		{
 			AudioSource.PlayClipAtPoint(ResourceBank.Instance.UILose, Camera.main.transform.position);
 

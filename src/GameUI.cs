@@ -466,8 +466,9 @@ public class GameUI : MonoBehaviour {
 		PetWindow.transform.GetChild(1).gameObject.SetActive(false);
 		PetWindow.transform.GetChild(0).GetChild(5).GetChild(0).GetComponent<UILabel>().text = GameManager.Instance.Gold.ToString();
 
-		for(int i = 1; i < PetWindow.transform.GetChild(0).GetChild(3).childCount; i++) {
+		for(int i = PetWindow.transform.GetChild(0).GetChild(3).childCount - 1; i > 0; i--) {
 			Destroy(PetWindow.transform.GetChild(0).GetChild(3).GetChild(i).gameObject);
+			PetWindow.transform.GetChild(0).GetChild(3).GetChild(i).parent = null;
 		}
 
 		GameObject Temp = PetWindow.transform.GetChild(0).GetChild(3).GetChild(0).gameObject;
@@ -1060,7 +1061,7 @@ public class GameUI : MonoBehaviour {
 				float t = AddPetTimer;
 				PetWindow.transform.GetChild(1).GetChild(5).GetComponent<TweenRotation>().duration = t / 5 * 0.1f;
 				PetWindow.transform.GetChild(1).GetChild(6).GetComponent<TweenRotation>().duration = t / 5 * 10;
-				PetWindow.transform.GetChild(1).GetChild(7).GetComponent<UI2DSprite>().color = new Color(0, 0, 0, ((5 - t) / 5) * 255);
+				PetWindow.transform.GetChild(1).GetChild(7).GetComponent<UI2DSprite>().color = new Color(0, 0, 0, (5 - t) / 5);
 			}
 			else if(AddPetTimer > -10) {
 				PetWindow.transform.GetChild(1).GetChild(9).gameObject.SetActive(true);

@@ -49,7 +49,7 @@ public class Items : MonoBehaviour
 					}
 				}
 			}
-			else if (num < 5f)
+			else if (num < 4.9f)
 			{
 				base.transform.position = Vector3.Lerp(base.transform.position, this.EndLane.position + Vector3.down * 5f, 0.1f);
 				base.transform.localScale = Vector3.Lerp(base.transform.localScale, Vector3.zero, 0.1f);

@@ -12,8 +12,10 @@ public class MenuTests
 		PlayerPrefs.SetInt("P_BestScore", 42);
 		PlayerPrefs.SetInt("P_Bombs", 7);
 		PlayerPrefs.SetInt("P_Gold", 300);
+		Game.GM.AddItem(2, 4);
 		Game.Boot(data: Game.Data);
 		Assert.Equal((42, 7, 300), (Game.GM.BestScore, Game.GM.Bombs, Game.GM.Gold));
+		Assert.Equal(4, Game.GM.ItemPCS(2));
 		Assert.Equal(GameMode.MainMenu, Game.GM.GameMode);
 		Assert.False(Game.Shown("GameUI/1"));
 		Assert.Equal("Mute", Game.Get<UI2DSprite>("MuteButton").sprite2D.name);

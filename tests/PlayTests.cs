@@ -214,6 +214,8 @@ public class PlayTests
 		Assert.True(Shoot(() => Lane(item), () => item == null, 4));
 		Assert.Equal(1, GM.ItemPCS(id));
 		Assert.True(Noted("Extra " + ResourceBank.Instance.Items[id].name));
+		Items missed = Pickup(0, (P.index + 2) % 4);
+		Assert.True(Until(() => missed == null, 10));
 	}
 
 	[Fact]
@@ -271,9 +273,9 @@ public class PlayTests
 	public void GameOverAndRetry()	// Job 10
 	{
 		Start();
-		Assert.True(Until(() => GM.GameMode == GameMode.GameOver, 40));
+		Assert.True(Until(() => GM.Life == 0, 40));
+		Assert.Equal(GameMode.GameOver, GM.GameMode);
 		Assert.True(Game.Shown("GameOver"));
-		Assert.Equal(0, GM.Life);
 		Assert.Equal(AnimationStatus.Die, P.AnimStatus);
 		Game.Press("GameUI", "GameInit");
 		Assert.Equal(GameMode.Playing, GM.GameMode);
