@@ -4,7 +4,6 @@ using Xunit;
 
 public class MenuTests
 {
-	// Job 1
 	[Fact]
 	public void BootReadsSavesAndShowsTheMainMenu()
 	{
@@ -33,7 +32,6 @@ public class MenuTests
 		Assert.Equal("드라큘라 성", Game.Text("MapWindow/3/1"));
 	}
 
-	// Job 2
 	[Fact]
 	public void StageMapWalk()
 	{
@@ -90,7 +88,6 @@ public class MenuTests
 		Assert.True(Game.Shown("MapWindow/0/1/10"));
 	}
 
-	// Job 12
 	[Fact]
 	public void PauseResumeAndQuitToMenu()
 	{
@@ -119,7 +116,6 @@ public class MenuTests
 		Assert.Equal("reverse", Game.Get<TweenPosition>("MainMenu").State);
 	}
 
-	// Job 13
 	[Fact]
 	public void RankingListsRivalsAndPlayer()
 	{
@@ -142,7 +138,6 @@ public class MenuTests
 		Assert.Equal("reverse", Game.Get<TweenPosition>("MainMenu").State);
 	}
 
-	// Job 22
 	[Fact]
 	public void MuteSwitchesSoundAndSprite()
 	{
@@ -155,7 +150,6 @@ public class MenuTests
 		Assert.Equal("Mute", Game.Get<UI2DSprite>("MuteButton").sprite2D.name);
 	}
 
-	// Job 23
 	[Fact]
 	public void MelodicKeyPlaysAtItsPitch()
 	{
@@ -169,7 +163,6 @@ public class MenuTests
 		Assert.True(sound.isPlaying);
 	}
 
-	// Job 24
 	[Fact]
 	public void SignInFailureIsShownAndRankingSaysMe()
 	{
@@ -181,7 +174,6 @@ public class MenuTests
 		Assert.Equal("나", Game.Text("RankingList/4/1"));
 	}
 
-	// Job 25
 	[Fact]
 	public void SwitchControlSwapsLayouts()
 	{

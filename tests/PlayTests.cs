@@ -71,7 +71,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void StagePlaysDownTheLanes()	// Job 3, and Job 8's last 15 seconds
+	public void StagePlaysDownTheLanes()
 	{
 		Game.Boot();
 		Game.Press("GameUI", "StartGame");
@@ -100,7 +100,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void MoveAndShoot()	// Job 4
+	public void MoveAndShoot()
 	{
 		Start();
 		Game.Press("GameUI", "pMoveLeft");
@@ -134,7 +134,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void BombBlowsUpWhereItBursts()	// Job 5
+	public void BombBlowsUpWhereItBursts()
 	{
 		Game.Boot();
 		PlayerPrefs.SetInt("P_Bombs", 1);
@@ -155,7 +155,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void ItemsInPlay()	// Job 6
+	public void ItemsInPlay()
 	{
 		Game.Boot();
 		for(int i = 0; i < 4; i++)
@@ -185,7 +185,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void PickupsRollDownTheLanes()	// Job 7
+	public void PickupsRollDownTheLanes()
 	{
 		Game.Boot();
 		PlayerPrefs.SetInt("PlayCount", 1);
@@ -219,7 +219,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void FeverFillsAndDrains()	// Job 8
+	public void FeverFillsAndDrains()
 	{
 		Start(true);
 		Assert.True(Fight(() => P.Fever, 30));
@@ -234,7 +234,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void EnemyShotsAndFlasks()	// Job 9, and the barriers
+	public void EnemyShotsAndFlasks()
 	{
 		Start();
 		Assert.True(Until(() => Foes.Any(e => e.Shooters), 10));
@@ -270,7 +270,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void GameOverAndRetry()	// Job 10
+	public void GameOverAndRetry()
 	{
 		Start();
 		Assert.True(Until(() => GM.Life == 0, 40));
@@ -286,7 +286,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void StageClearAndNext()	// Job 11
+	public void StageClearAndNext()
 	{
 		Start(true);
 		Assert.True(Fight(() => GM.GameMode != GameMode.Playing, 150));

@@ -10,7 +10,6 @@ public class ShopTests
 {
 	static GameUI UI { get { return Scene.UI; } }
 
-	// Job 14
 	[Fact]
 	public void ItemShopSellsForGoldAndBuzzesWhenShort()
 	{
@@ -42,7 +41,6 @@ public class ShopTests
 		Assert.False(Game.Shown("ItemWindow"));
 	}
 
-	// Job 15
 	[Fact]
 	public void InventoryListsItemsAndChangesGun()
 	{
@@ -78,7 +76,6 @@ public class ShopTests
 		Assert.True(Game.Shown("InventoryItem") && !Game.Shown("InventoryGun"));
 	}
 
-	// Job 16
 	[Fact]
 	public void GunPurchaseGoesToBillingAndBuysNothingUnpaid()
 	{
@@ -91,7 +88,6 @@ public class ShopTests
 		Assert.False(AndroidInAppPurchaseManager.Client.Inventory.IsProductPurchased("gun_gold"));
 	}
 
-	// Job 17
 	[Fact]
 	public void PetEggCosts500SpinsThenAddsThePet()
 	{
@@ -116,7 +112,6 @@ public class ShopTests
 		Assert.Equal(100, Game.GM.Gold);
 	}
 
-	// Job 18
 	[Fact]
 	public void ChosenPetJoinsTheGameCirclesAndFreezesOnItsTimer()
 	{
@@ -153,7 +148,6 @@ public class ShopTests
 		Assert.True(Game.GM.EnemyManager.FrozenTimer > 0);
 	}
 
-	// Job 19
 	[Fact]
 	public void PetRoomLightsAndDescribesOwnedPetsOnly()
 	{
@@ -177,7 +171,6 @@ public class ShopTests
 		Assert.Equal("reverse", Game.Get<TweenPosition>("PetRoom").State);
 	}
 
-	// Job 20
 	[Fact]
 	public void SavedItemsPetsAndPrefsComeBackAtTheNextStart()
 	{
@@ -207,7 +200,6 @@ public class ShopTests
 		Assert.True(Game.Get<BoxCollider>("Stage/2/0").enabled);
 	}
 
-	// Job 20: a save holding another type is refused
 	[Fact]
 	public void SaveFileWithUnexpectedTypeIsRefused()
 	{
@@ -218,7 +210,6 @@ public class ShopTests
 		Assert.Contains("Unexpected type in save file", e.Message);
 	}
 
-	// Job 21
 	[Fact]
 	public void TutorialStepsAdvanceAsThePlayerActsInOrder()
 	{
