@@ -34,13 +34,13 @@ public class Items : MonoBehaviour
 	{
 		if (this.StartLane != null && this.EndLane != null)
 		{
-			float num = Vector3.Distance(base.transform.position, this.EndLane.position);
+			float Distance = Vector3.Distance(base.transform.position, this.EndLane.position);
 			if (!this.Drop)
 			{
-				Vector3 b = (this.EndLane.position - this.StartLane.position) * 0.005f;
-				base.transform.position += b;
-				base.transform.localScale = (0.4f + (20f - num) / 20f * 0.4f) * this.InitialScale;
-				if (num < 0.1f)
+				Vector3 Predict = (this.EndLane.position - this.StartLane.position) * 0.005f;
+				base.transform.position += Predict;
+				base.transform.localScale = (0.4f + (20f - Distance) / 20f * 0.4f) * this.InitialScale;
+				if (Distance < 0.1f)
 				{
 					this.Drop = true;
 					if (base.GetComponent<TweenScale>() != null)
@@ -49,7 +49,7 @@ public class Items : MonoBehaviour
 					}
 				}
 			}
-			else if (num < 4.9f)
+			else if (Distance < 4.9f)
 			{
 				base.transform.position = Vector3.Lerp(base.transform.position, this.EndLane.position + Vector3.down * 5f, 0.1f);
 				base.transform.localScale = Vector3.Lerp(base.transform.localScale, Vector3.zero, 0.1f);

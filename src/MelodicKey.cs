@@ -6,13 +6,13 @@ public class MelodicKey : MonoBehaviour
 
 	public float KeyCodeToRatio(MelodicKeyTable Key)
 	{
-		float num = 0.5f;
+		float Ratio = 0.5f;
 		for (int i = 0; i < (int)Key; i++)
 		{
-			num += 0.045f;
+			Ratio += 0.045f;
 		}
 		Debug.Log(Key);
-		return num;
+		return Ratio;
 	}
 
 	private void Start()
