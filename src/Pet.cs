@@ -48,7 +48,7 @@ public class Pet : MonoBehaviour
 		{
 			this.Angle -= 360f;
 		}
-		base.transform.position = this.Player.transform.position + Vector3.up * 6f + Vector3.left * 4f + Vector3.up * 1.75f * Mathf.Sin(0.017453292f * this.Angle) + Vector3.right * 4.5f * Mathf.Cos(0.017453292f * this.Angle);
+		base.transform.position = this.Player.transform.position + Vector3.up * 6f + Vector3.left * 4f + Vector3.up * 1.75f * Mathf.Sin(Mathf.Deg2Rad * this.Angle) + Vector3.right * 4.5f * Mathf.Cos(Mathf.Deg2Rad * this.Angle);
 		if (this.PetEffectTimer <= 0f)
 		{
 			switch (this.Effect)
