@@ -196,7 +196,7 @@ public class Enemy : MonoBehaviour {
 
 			if(Shooters){
 				if(ShootingTimer <= 0){
-					GameObject B = Instantiate(ResourceBank.Instance.EnemyBullet, transform.position, Quaternion.Euler(0,0,0)) as GameObject;
+					GameObject B = Instantiate(ResourceBank.Instance.EnemyBullet, transform.position, Quaternion.Euler(0,0,0));
 					B.GetComponent<Bullet>().StartLane = this.StartLane;
 					B.GetComponent<Bullet>().EndLane = this.EndLane;
 					B.transform.position = transform.position + ((EndLane.position - StartLane.position) * Speed * 0.005f);

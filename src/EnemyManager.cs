@@ -243,7 +243,7 @@ public class EnemyManager : MonoBehaviour {
 				int r = Random.Range(0,4);
 				GameObject o2 = ResourceBank.Instance.Items[r];
 				
-				GameObject o = (GameObject)Instantiate(o2);
+				GameObject o = Instantiate(o2);
 
 
 				int lane_n = Random.Range(0,4);
@@ -450,7 +450,7 @@ public class EnemyManager : MonoBehaviour {
 				{
 					GameObject o2 = ResourceBank.Instance.BombItem;
 					
-					GameObject o = (GameObject)Instantiate(o2);
+					GameObject o = Instantiate(o2);
 					int lane_n = Random.Range(0,4);
 					
 					o.transform.position = Lane_Start[lane_n].position;
@@ -575,7 +575,7 @@ public class EnemyManager : MonoBehaviour {
 			{
 				GameObject o2 = Enemies[Random.Range(0,Enemies.Length)];
 
-				go = (GameObject)Instantiate(o2, transform.GetChild(6+i*2).GetChild(0).position, Quaternion.Euler(0,0,0));
+				go = Instantiate(o2, transform.GetChild(6+i*2).GetChild(0).position, Quaternion.Euler(0,0,0));
 				go.transform.localScale = Vector3.one * 0.3f;
 
 				go.transform.parent = transform.GetChild(6+i*2);
@@ -604,7 +604,7 @@ public class EnemyManager : MonoBehaviour {
 			{
 				GameObject o2 = Enemies[Random.Range(0,Enemies.Length)];
 
-				go = (GameObject)Instantiate(o2, transform.GetChild(7+i*2).GetChild(0).position, Quaternion.Euler(0,0,0));
+				go = Instantiate(o2, transform.GetChild(7+i*2).GetChild(0).position, Quaternion.Euler(0,0,0));
 				go.transform.localScale = Vector3.one * 0.3f;
 
 				go.transform.parent = transform.GetChild(7+i*2);
@@ -632,7 +632,7 @@ public class EnemyManager : MonoBehaviour {
 		{
 				GameObject o2 = Enemies[Random.Range(0,Enemies.Length)];
 
-				go = (GameObject)Instantiate(o2, transform.GetChild(5).GetChild(i).position, Quaternion.Euler(0,0,0));
+				go = Instantiate(o2, transform.GetChild(5).GetChild(i).position, Quaternion.Euler(0,0,0));
 				go.transform.localScale = Vector3.one * 0.35f;
 
 				go.transform.parent = transform.GetChild(5);

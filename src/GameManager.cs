@@ -555,7 +555,7 @@ public class GameManager : MonoBehaviour
 
 		if(Player.Pet != null)
 		{
-			Player.PetObj = Instantiate(Player.Pet) as GameObject;
+			Player.PetObj = Instantiate(Player.Pet);
 		}
 
 		Life = 3;

@@ -218,7 +218,7 @@ public class GameUI : MonoBehaviour {
 	//NOTIFICATIONS
 
 	public void MakeNotification(string Message, Vector3 Position) {
-		GameObject temp = (GameObject)Instantiate(Prefab_Notification, Position, Quaternion.Euler(0, 0, 0));
+		GameObject temp = Instantiate(Prefab_Notification, Position, Quaternion.Euler(0, 0, 0));
 		temp.transform.parent = transform.GetChild(1);
 		temp.transform.localScale = Vector3.one;
 		temp.GetComponent<UILabel>().text = Message;
@@ -282,7 +282,7 @@ public class GameUI : MonoBehaviour {
 				temp = PetRoomList.transform.GetChild(i).gameObject;
 			}
 			else {
-				temp = Instantiate(PetRoomList.transform.GetChild(0).gameObject, PetRoomList.transform) as GameObject;
+				temp = Instantiate(PetRoomList.transform.GetChild(0).gameObject, PetRoomList.transform);
 			}
 
 			int PosX = i % 3;
@@ -479,7 +479,7 @@ public class GameUI : MonoBehaviour {
 
 
 		for(int i = 1; i < GameManager.Instance.Pets.Count; i++) {
-			GameObject Temp2 = Instantiate(PetWindow.transform.GetChild(0).GetChild(3).GetChild(0).gameObject) as GameObject;
+			GameObject Temp2 = Instantiate(PetWindow.transform.GetChild(0).GetChild(3).GetChild(0).gameObject);
 			Temp2.transform.parent = PetWindow.transform.GetChild(0).GetChild(3);
 			Temp2.transform.localPosition = new Vector3(0, 450 - i * 500, 0);
 			Temp2.transform.localScale = Vector3.one;
@@ -584,7 +584,7 @@ public class GameUI : MonoBehaviour {
 		}
 
 		for(int i = 1; i < GameManager.Instance.Inventory.Count; i++) {
-			GameObject Temp2 = Instantiate(ItemWindow.transform.GetChild(0).GetChild(4).GetChild(0).gameObject) as GameObject;
+			GameObject Temp2 = Instantiate(ItemWindow.transform.GetChild(0).GetChild(4).GetChild(0).gameObject);
 			Temp2.transform.parent = ItemWindow.transform.GetChild(0).GetChild(4);
 			Temp2.transform.localPosition = new Vector3(0, 450 - i * 500, 0);
 			Temp2.transform.localScale = Vector3.one;
