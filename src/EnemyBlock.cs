@@ -18,7 +18,7 @@ public class EnemyBlock : MonoBehaviour {
 	}
 
 	public void Explode(){
-		GameObject g = Instantiate(Explosion, transform.position, Quaternion.Euler(0,0,0));
+		Instantiate(Explosion, transform.position, Quaternion.Euler(0,0,0));
 		Destroy(this.gameObject);
 	}
 	
@@ -54,7 +54,7 @@ public class EnemyBlock : MonoBehaviour {
 		if(Col.tag == "Barrier" || Col.tag == "Flask"){
 			Stop = true;
 		} else if(Col.tag == "Bullet"){
-			GameObject g = Instantiate(ResourceBank.Instance.HitParticle, transform.position, Quaternion.Euler(0f,0f,0f));
+			Instantiate(ResourceBank.Instance.HitParticle, transform.position, Quaternion.Euler(0f,0f,0f));
 			Destroy(Col.gameObject);
 			Destroy(this.gameObject);
 		}

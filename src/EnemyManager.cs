@@ -241,9 +241,7 @@ public class EnemyManager : MonoBehaviour {
 			{
 				
 				int r = Random.Range(0,4);
-				GameObject o2 = ResourceBank.Instance.Items[r];
-				
-				GameObject o = Instantiate(o2);
+				GameObject o = Instantiate(ResourceBank.Instance.Items[r]);
 
 
 				int lane_n = Random.Range(0,4);
@@ -448,9 +446,7 @@ public class EnemyManager : MonoBehaviour {
 			{
 				if(!BombSpawned)
 				{
-					GameObject o2 = ResourceBank.Instance.BombItem;
-					
-					GameObject o = Instantiate(o2);
+					GameObject o = Instantiate(ResourceBank.Instance.BombItem);
 					int lane_n = Random.Range(0,4);
 					
 					o.transform.position = Lane_Start[lane_n].position;
@@ -532,25 +528,24 @@ public class EnemyManager : MonoBehaviour {
 	public void SpawnBats()
 	{
 		int n = Random.Range(0,4);
-		GameObject obj = Bat;
 		GameObject go = null;
 
 		int r = Random.Range(0,4);
 		if(r == 0)	//front
 		{
-			go = Instantiate(obj, Lane_Start[n].position + Vector3.up * 0.5f, Quaternion.Euler(0,0,0), Lane_Start[n]);
+			go = Instantiate(Bat, Lane_Start[n].position + Vector3.up * 0.5f, Quaternion.Euler(0,0,0), Lane_Start[n]);
 			go.GetComponent<Enemy>().Start_Popup = true;
 			go.GetComponent<Enemy>().Initialized = true;
 		}
 		else if(r == 1) // in out
 		{
-			go = Instantiate(obj,Lane_Start[n].position + Vector3.up * Random.Range(2f,5f) + (Random.Range(0,2)==0 ? Vector3.right : Vector3.left) * 20, Quaternion.Euler(0,0,0), Lane_Start[n]);
+			go = Instantiate(Bat,Lane_Start[n].position + Vector3.up * Random.Range(2f,5f) + (Random.Range(0,2)==0 ? Vector3.right : Vector3.left) * 20, Quaternion.Euler(0,0,0), Lane_Start[n]);
 			go.GetComponent<Enemy>().Start_Flyin = true;
 			go.GetComponent<Enemy>().Initialized = true;
 		}
 		else
 		{
-			go = Instantiate(obj,Lane_Start[n].position + Vector3.up*15, Quaternion.Euler(0,0,0), Lane_Start[n]);
+			go = Instantiate(Bat,Lane_Start[n].position + Vector3.up*15, Quaternion.Euler(0,0,0), Lane_Start[n]);
 			go.GetComponent<Enemy>().Start_Dropping = true;
 			go.GetComponent<Enemy>().Initialized = true;
 		}
@@ -573,9 +568,7 @@ public class EnemyManager : MonoBehaviour {
 		{
 			if(BowlingLegsDown[i*2])
 			{
-				GameObject o2 = Enemies[Random.Range(0,Enemies.Length)];
-
-				go = Instantiate(o2, transform.GetChild(6+i*2).GetChild(0).position, Quaternion.Euler(0,0,0));
+				go = Instantiate(Enemies[Random.Range(0,Enemies.Length)], transform.GetChild(6+i*2).GetChild(0).position, Quaternion.Euler(0,0,0));
 				go.transform.localScale = Vector3.one * 0.3f;
 
 				go.transform.parent = transform.GetChild(6+i*2);
@@ -602,9 +595,7 @@ public class EnemyManager : MonoBehaviour {
 		{
 			if(BowlingLegsDown[1+i*2])
 			{
-				GameObject o2 = Enemies[Random.Range(0,Enemies.Length)];
-
-				go = Instantiate(o2, transform.GetChild(7+i*2).GetChild(0).position, Quaternion.Euler(0,0,0));
+				go = Instantiate(Enemies[Random.Range(0,Enemies.Length)], transform.GetChild(7+i*2).GetChild(0).position, Quaternion.Euler(0,0,0));
 				go.transform.localScale = Vector3.one * 0.3f;
 
 				go.transform.parent = transform.GetChild(7+i*2);
@@ -630,9 +621,7 @@ public class EnemyManager : MonoBehaviour {
 
 		for(int i=0; i<4; i++)
 		{
-				GameObject o2 = Enemies[Random.Range(0,Enemies.Length)];
-
-				go = Instantiate(o2, transform.GetChild(5).GetChild(i).position, Quaternion.Euler(0,0,0));
+				go = Instantiate(Enemies[Random.Range(0,Enemies.Length)], transform.GetChild(5).GetChild(i).position, Quaternion.Euler(0,0,0));
 				go.transform.localScale = Vector3.one * 0.35f;
 
 				go.transform.parent = transform.GetChild(5);
@@ -665,8 +654,6 @@ public class EnemyManager : MonoBehaviour {
 
 		List<int> laneIndex = new List<int>();
 
-		GameObject[] golist = new GameObject[4];
-
 		for(int i=0; i<set; i++)
 		{
 			int n = (int)Random.Range(0f,4f);
@@ -676,39 +663,35 @@ public class EnemyManager : MonoBehaviour {
 				n = (int)Random.Range(0,4f);
 			laneIndex.Add(n);
 
-			int k = n;
-
 			GameObject go = null;
 
 			if(m==0)	//front
 			{
-				go = Instantiate(obj, Lane_Start[k].position + Vector3.up * 0.5f, Quaternion.Euler(0,0,0), Lane_Start[k]);
+				go = Instantiate(obj, Lane_Start[n].position + Vector3.up * 0.5f, Quaternion.Euler(0,0,0), Lane_Start[n]);
 				go.GetComponent<Enemy>().Start_Popup = true;
 				go.GetComponent<Enemy>().Initialized = true;
 			}
 			else if(m==1) // in out
 			{
-				go = Instantiate(obj,Lane_Start[k].position + Vector3.up * Random.Range(2f,5f) + (Random.Range(0,2)==0 ? Vector3.right : Vector3.left) * 20, Quaternion.Euler(0,0,0), Lane_Start[k]);
+				go = Instantiate(obj,Lane_Start[n].position + Vector3.up * Random.Range(2f,5f) + (Random.Range(0,2)==0 ? Vector3.right : Vector3.left) * 20, Quaternion.Euler(0,0,0), Lane_Start[n]);
 				go.GetComponent<Enemy>().Start_Flyin = true;
 				go.GetComponent<Enemy>().Initialized = true;
 			}
 			else
 			{
-				go = Instantiate(obj,Lane_Start[k].position + Vector3.up*15, Quaternion.Euler(0,0,0), Lane_Start[k]);
+				go = Instantiate(obj,Lane_Start[n].position + Vector3.up*15, Quaternion.Euler(0,0,0), Lane_Start[n]);
 				go.GetComponent<Enemy>().Start_Dropping = true;
 				go.GetComponent<Enemy>().Initialized = true;
 			}
 
-			go.GetComponent<Enemy>().LaneNumber = k;
-			go.GetComponent<Enemy>().StartLane = Lane_Start[k];
-			go.GetComponent<Enemy>().EndLane = Lane_End[k];
+			go.GetComponent<Enemy>().LaneNumber = n;
+			go.GetComponent<Enemy>().StartLane = Lane_Start[n];
+			go.GetComponent<Enemy>().EndLane = Lane_End[n];
 
 			EnemyList.Add(go);
 
 			if(Difficulty > 1)
 				go.GetComponent<Enemy>().Health = Difficulty<2?1:2;
-
-			golist[n] = go;
 		}
 	}
 }

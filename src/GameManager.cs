@@ -133,7 +133,6 @@ public class GameManager : MonoBehaviour
 	public static void WriteToBinaryFile<T>(T objectToWrite, bool Append = false)
 	{
 		string path = Application.persistentDataPath + "/HPInventory.sav2";
-		string path0 = Application.persistentDataPath + "/HPInventory.sav";
 
 		using (Stream stream = File.Open(path, Append ? FileMode.Append : FileMode.Create))
 		{
@@ -147,12 +146,11 @@ public class GameManager : MonoBehaviour
 
 	public static T ReadFromBinaryFile<T>()
 	{
-		string path  = Application.persistentDataPath + "/HPInventory.sav";
-		string path0 = Application.persistentDataPath + "/HPInventory.sav2";
+		string path = Application.persistentDataPath + "/HPInventory.sav2";
 
-		if (!File.Exists(path0)) {  return default(T); }
+		if (!File.Exists(path)) {  return default(T); }
 
-		using (Stream stream = File.Open(path0, FileMode.Open))
+		using (Stream stream = File.Open(path, FileMode.Open))
 		{
 			BinaryFormatter binaryFormatter = new BinaryFormatter();
 			binaryFormatter.Binder = new SaveDataBinder();
@@ -345,13 +343,10 @@ public class GameManager : MonoBehaviour
 
 	public bool PetExists(int ID)
 	{
-		int index = 0;
-
 		for(int i = 0; i < Pets.Count; i++)
 		{
 			if(Pets[i].ID == ID) 
 			{
-				index = i;
 				return true;
 			}
 		}

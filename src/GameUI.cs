@@ -1058,10 +1058,9 @@ public class GameUI : MonoBehaviour {
 				
 			if(AddPetTimer > 0) {
 				AddPetTimer -= Time.deltaTime;
-				float t = AddPetTimer;
-				PetWindow.transform.GetChild(1).GetChild(5).GetComponent<TweenRotation>().duration = t / 5 * 0.1f;
-				PetWindow.transform.GetChild(1).GetChild(6).GetComponent<TweenRotation>().duration = t / 5 * 10;
-				PetWindow.transform.GetChild(1).GetChild(7).GetComponent<UI2DSprite>().color = new Color(0, 0, 0, (5 - t) / 5);
+				PetWindow.transform.GetChild(1).GetChild(5).GetComponent<TweenRotation>().duration = AddPetTimer / 5 * 0.1f;
+				PetWindow.transform.GetChild(1).GetChild(6).GetComponent<TweenRotation>().duration = AddPetTimer / 5 * 10;
+				PetWindow.transform.GetChild(1).GetChild(7).GetComponent<UI2DSprite>().color = new Color(0, 0, 0, (5 - AddPetTimer) / 5);
 			}
 			else if(AddPetTimer > -10) {
 				PetWindow.transform.GetChild(1).GetChild(9).gameObject.SetActive(true);
