@@ -225,7 +225,7 @@ public static class Scene
 	public static GameObject Find(string path)
 	{
 		string[] parts = path.Split('/');
-		object o = (object)GameObject.Find(parts[0]) ?? typeof(GameUI).GetField(parts[0])?.GetValue(UI);
+		object o = GameObject.Find(parts[0]) ?? typeof(GameUI).GetField(parts[0])?.GetValue(UI);
 		Transform t = (o as GameObject)?.transform ?? (o as Component)?.transform ?? throw new ArgumentException("no object " + path);
 		foreach(string i in parts.Skip(1))
 			t = t.GetChild(int.Parse(i));
